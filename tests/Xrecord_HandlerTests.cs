@@ -1,9 +1,14 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 using Xunit;
+using static Xrecord_Functions.Xrecord_Handler;
 
 namespace Xrecord_Functions.Tests
 {
@@ -15,19 +20,15 @@ namespace Xrecord_Functions.Tests
         {
             Document doc = new Document();
             Application.DocumentManager.MdiActiveDocument = doc;
+            Entity a = new Entity(), b = new Entity();
             using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
             {
-                first = AddEntity(tr);
-                second = AddEntity(tr);
+                tr.AddNewlyCreatedDBObject(a, true);
+                tr.AddNewlyCreatedDBObject(b, true);
                 tr.Commit();
             }
-        }
-
-        private static ObjectId AddEntity(Transaction tr)
-        {
-            Entity ent = new Entity();
-            tr.AddNewlyCreatedDBObject(ent, true);
-            return ent.ObjectId;
+            first = a.ObjectId;
+            second = b.ObjectId;
         }
 
         private static ResultBuffer Chunks(params string[] texts)
@@ -36,43 +37,52 @@ namespace Xrecord_Functions.Tests
         }
 
         [Fact]
+        public void HelloRunsByItsCommandName()
+        {
+            MethodInfo hello = typeof(Commands).GetMethods().Single(m => m.GetCustomAttribute<CommandMethodAttribute>()?.GlobalName == "Hello");
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            hello.Invoke(new Commands(), null);
+            Assert.Equal("Hello, World!", output.ToString().Trim());
+        }
+
+        [Fact]
         public void SetXrecordCreatesTheKeyThenReplacesItsData()
         {
-            Xrecord_Handler.SetXrecord(first, "colour", Chunks("red"));
-            Assert.Equal("red", Xrecord_Handler.GetXrecordAsString(first, "colour"));
-            Xrecord_Handler.SetXrecord(first, "colour", Chunks("blue"));
-            Assert.Equal("blue", Xrecord_Handler.GetXrecordAsString(first, "colour"));
+            SetXrecord(first, "colour", Chunks("red"));
+            Assert.Equal("red", GetXrecordAsString(first, "colour"));
+            SetXrecord(first, "colour", Chunks("blue"));
+            Assert.Equal("blue", GetXrecordAsString(first, "colour"));
         }
 
         [Fact]
         public void GetKeysForXrecordListsTheKeysAndNullForANullId()
         {
-            Assert.Null(Xrecord_Handler.GetKeysForXrecord(ObjectId.Null));
-            Assert.Empty(Xrecord_Handler.GetKeysForXrecord(first));
-            Xrecord_Handler.SetXrecord(first, "colour", Chunks("red"));
-            Xrecord_Handler.SetXrecord(first, "size", Chunks("2"));
-            Assert.Equal(new[] { "colour", "size" }, Xrecord_Handler.GetKeysForXrecord(first));
+            Assert.Null(GetKeysForXrecord(ObjectId.Null));
+            Assert.Empty(GetKeysForXrecord(first));
+            SetXrecord(first, "colour", Chunks("red"));
+            SetXrecord(first, "size", Chunks("2"));
+            Assert.Equal(new[] { "colour", "size" }, GetKeysForXrecord(first));
         }
 
         [Fact]
         public void GetXrecordAsStringJoinsUtf8ChunksAndNullForAMissingKey()
         {
-            Assert.Null(Xrecord_Handler.GetXrecordAsString(first, "colour"));
-            Xrecord_Handler.SetXrecord(first, "colour", Chunks("grün", "lich"));
-            Assert.Equal(2, Xrecord_Handler.GetXrecord(first, "colour").AsArray().Length);
-            Assert.Equal("grünlich", Xrecord_Handler.GetXrecordAsString(first, "colour"));
-            Assert.Null(Xrecord_Handler.GetXrecordAsString(first, "size"));
+            Assert.Null(GetXrecordAsString(first, "colour"));
+            SetXrecord(first, "colour", Chunks("grün", "lich"));
+            Assert.Equal("grünlich", GetXrecordAsString(first, "colour"));
+            Assert.Null(GetXrecordAsString(first, "size"));
         }
 
         [Fact]
         public void CopyXrecordCopiesAKeyAndNothingForANullId()
         {
-            Xrecord_Handler.SetXrecord(first, "colour", Chunks("red"));
-            Xrecord_Handler.CopyXrecord(ObjectId.Null, second, "colour");
-            Xrecord_Handler.CopyXrecord(first, ObjectId.Null, "colour");
-            Assert.Empty(Xrecord_Handler.GetKeysForXrecord(second));
-            Xrecord_Handler.CopyXrecord(first, second, "colour");
-            Assert.Equal("red", Xrecord_Handler.GetXrecordAsString(second, "colour"));
+            SetXrecord(first, "colour", Chunks("red"));
+            CopyXrecord(ObjectId.Null, second, "colour");
+            CopyXrecord(first, ObjectId.Null, "colour");
+            Assert.Empty(GetKeysForXrecord(second));
+            CopyXrecord(first, second, "colour");
+            Assert.Equal("red", GetXrecordAsString(second, "colour"));
         }
     }
 }

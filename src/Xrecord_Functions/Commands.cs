@@ -1,12 +1,14 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Runtime;
 
 namespace Xrecord_Functions
 {
     public class Commands
     {
 
+        [CommandMethod("Hello")]
         public void cmdHello()
         {
             Database db = HostApplicationServices.WorkingDatabase;
