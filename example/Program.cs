@@ -12,7 +12,6 @@ using Xrecord_Functions;
 
 Document doc = new Document();
 Application.DocumentManager.MdiActiveDocument = doc;
-HostApplicationServices.WorkingDatabase = doc.Database;
 Entity first = new Entity(), second = new Entity();
 using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
 {

@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 
@@ -11,7 +10,6 @@ namespace Xrecord_Functions
         [CommandMethod("Hello")]
         public void cmdHello()
         {
-            Database db = HostApplicationServices.WorkingDatabase;
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
             ed.WriteMessage("Hello, World!");
         }

@@ -55,7 +55,6 @@ namespace Xrecord_Functions
             if (db == null) return null;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                Xrecord xrec = new Xrecord();
                 Entity ent = tr.GetObject(id, OpenMode.ForRead, false) as Entity;
                 if (ent != null && ent.ExtensionDictionary != ObjectId.Null)
                 {
@@ -90,14 +89,13 @@ namespace Xrecord_Functions
             ResultBuffer retBuffer = null;
             using (Transaction tr = id.Database.TransactionManager.StartTransaction())
             {
-                Xrecord xrec = new Xrecord();
                 Entity ent = tr.GetObject(id, OpenMode.ForRead, false) as Entity;
                 if (ent != null && ent.ExtensionDictionary != ObjectId.Null)
                 {
                     DBDictionary dbExt = (DBDictionary)tr.GetObject(ent.ExtensionDictionary, OpenMode.ForRead, false);
                     if (dbExt != null && dbExt.Contains(key))
                     {
-                        xrec = (Xrecord)tr.GetObject(dbExt.GetAt(key), OpenMode.ForRead, false);
+                        Xrecord xrec = (Xrecord)tr.GetObject(dbExt.GetAt(key), OpenMode.ForRead, false);
                         retBuffer = xrec.Data;
                     }
                 }
@@ -111,10 +109,6 @@ namespace Xrecord_Functions
             ObjectId toId,              // To id
             string key)                 // the data key to copy
         {
-            Document curDoc = Application.DocumentManager.MdiActiveDocument;
-            Database db = curDoc.Database;
-
-            ResultBuffer resbuf = new ResultBuffer();
             if (fromId == ObjectId.Null || toId == ObjectId.Null) return;
             ResultBuffer sourceBuffer = GetXrecord(fromId, key);
             try

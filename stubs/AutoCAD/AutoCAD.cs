@@ -25,11 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TransactionManager TransactionManager => new TransactionManager(this);
     }
 
-    public static class HostApplicationServices
-    {
-        public static Database WorkingDatabase { get; set; }
-    }
-
     public class TransactionManager(Database database)
     {
         public Transaction StartTransaction() => new Transaction(database);
