@@ -77,8 +77,8 @@ namespace Xrecord_Functions
             string outString = "";
             foreach (TypedValue t in typedValue)
             {
-                byte[] bites = (byte[])t.Value;
-                outString += Encoding.UTF8.GetString(bites);
+                byte[] bytes = (byte[])t.Value;
+                outString += Encoding.UTF8.GetString(bytes);
             }
             return outString;
         }
